@@ -1,0 +1,371 @@
+using System;
+using System.Threading;
+using System.Security.Principal;
+using System.IO;
+using System.IO.Pipes;
+
+namespace Syvirio.Lib.ForesightClientListener
+{
+    public class ForesightClient
+    {
+         // private data used for reporting connection state
+        private bool isConnected;
+
+        private StreamReader pipeReader;
+        private StreamWriter pipeWriter;
+
+        private PipeReader m_PipeReaderThrd;
+        private ReceiveMsgWaitQueue m_RcvMsgQue;
+
+        private bool m_ConnectionTickRunning;       // used for state checking to allow running GC 
+        private static string m_ConTickLock = "Lock";   // used for state checking to allow GC 
+
+        private int m_ConnCnt = 0;
+        private int m_ShotID = 0;
+
+        private const string RX_PIPE_NAME = "FS_SIM_SERVER_PIPE_TX";
+        private const string TX_PIPE_NAME = "FS_SIM_SERVER_PIPE_RX";
+
+        private NamedPipeClientStream clientRxPipe = null;
+        private NamedPipeClientStream clientTxPipe = null;
+
+
+        // default constructor
+        public ForesightClient()
+        {
+            Initialize(".");
+        }
+
+        // constructor for specifying server name
+        public ForesightClient(string serverName)
+        {
+            Initialize(serverName);
+        }
+
+        private void Initialize(string serverName)
+        {
+            // initialize the pipes and stream
+            clientRxPipe = new NamedPipeClientStream(serverName, RX_PIPE_NAME, PipeDirection.InOut, PipeOptions.None, TokenImpersonationLevel.Impersonation);
+            clientTxPipe = new NamedPipeClientStream(serverName, TX_PIPE_NAME, PipeDirection.InOut, PipeOptions.None, TokenImpersonationLevel.Impersonation);
+            pipeReader = new System.IO.StreamReader(clientRxPipe);
+            pipeWriter = new System.IO.StreamWriter(clientTxPipe);
+
+            m_RcvMsgQue = new ReceiveMsgWaitQueue();
+        }
+       
+        public bool ConnectAndStartRead()
+        {
+            bool con = false;
+
+            // check a lock variable so when we are in the process of connecting, we don't get a garbage 
+            // collect that disposes of the system before we are done
+            // we set this to true before we are done, so would have to reset this when found true
+            // or else nothing could connect
+            lock (m_ConTickLock)
+            {
+                if (m_ConnectionTickRunning)
+                {
+                    bool reader = (m_PipeReaderThrd == null ? false : true);
+                    return reader;
+                }
+                else
+                {
+                    // record that we are in the process so GC doesn't happen
+                    m_ConnectionTickRunning = true;
+                }
+            }
+
+            // now we resume into normal processing
+            if (!isConnected)
+            {
+                con = Connect(200);
+
+                // connecting to pipe succeeded
+                if (isConnected)
+                {
+                    // instantiate a pipe reader thread but reinit vars each time
+                    m_PipeReaderThrd = new PipeReader();
+                    m_PipeReaderThrd.m_PipeReader = pipeReader;
+                    m_PipeReaderThrd.ProgressChanged += new System.ComponentModel.ProgressChangedEventHandler(this.PipeReaderThrd_ProgressChanged);
+                    m_PipeReaderThrd.StartReaderThread();
+
+                    System.Threading.Thread.Sleep(500);
+                }
+            }
+
+            lock (m_ConTickLock)
+            {
+                // set global to false so run state ends here
+                // safe to play again
+                m_ConnectionTickRunning = false;
+            }
+            return con;             // returns true if connected
+        }
+
+
+        public bool Disconnect()
+        {
+            // check a lock variable so when we are in the process of disconnecting, we don't get a garbage 
+            // collect that disposes of the system before we are done
+            // we set this to true before we are done, so would have to reset this
+            lock (m_ConTickLock)
+            {
+                if (m_ConnectionTickRunning)
+                {
+                    return false;
+                }
+                else
+                {
+                    // record that we are in the process so GC doesn't happen
+                    m_ConnectionTickRunning = true;
+                }
+            }
+
+            if (clientRxPipe.IsConnected)
+            {
+                pipeReader.Close();
+                clientRxPipe.Close();
+            }
+
+            if (clientTxPipe.IsConnected)
+            {
+                pipeWriter.Close();
+                clientTxPipe.Close();
+            }
+            if (m_PipeReaderThrd != null)
+            {
+                m_PipeReaderThrd.StopReaderThread();
+                m_PipeReaderThrd = null;
+            }
+
+            lock (m_ConTickLock)
+            {
+                // set global to false so run state ends here
+                // safe to return to original state
+                m_ConnectionTickRunning = false;
+            }
+
+            return true;
+        }
+
+
+        public ForesightData GetNextEventData()
+        {
+            ForesightData evData = null;
+            object data = null;
+            bool loopOver = false;
+
+            // loop while we have msgs in the queue
+            while (loopOver == false)
+            {
+                if (m_RcvMsgQue.Count > 0)
+                {
+                    data = m_RcvMsgQue.Dequeue();
+
+                    if (data is ForesightData)
+                    {
+                        evData = ((ForesightData)data);
+                        loopOver = true;
+                    }
+                }
+                else
+                {
+                    loopOver = true;
+                }
+            }
+
+            return evData;
+        }
+
+
+
+        // send back data to FS_SIM.
+
+        public bool SendShotMessage(ref ShotData shotData)
+        {
+            return SendMessage(BuildShotMessage(ref shotData));
+        }
+
+        public bool SendSpinMessage(ref ShotData shotData)
+        {
+            return SendMessage(BuildShotSpinMessage(ref shotData));
+        }
+
+        public bool SendHMTMessage(HeadMeasurementData hmtData)
+        {
+            return SendMessage(BuildHMTMessage(hmtData));
+        }
+
+        public bool SendIsConnectedMessage()
+        {
+            return SendMessage(BuildLMMessage("12345", "5.0.0.0", true));
+        }
+
+
+
+        private bool Connect(int timeOutMs)
+        {
+            m_ConnCnt++;
+
+            if ( ConnectToPipe(clientRxPipe, timeOutMs) && ConnectToPipe(clientTxPipe, timeOutMs))
+            {
+                pipeWriter.AutoFlush = true;
+                isConnected = true;
+                m_ConnCnt = 0;
+            }
+
+            return isConnected;
+        }
+
+        private bool ConnectToPipe(NamedPipeClientStream ClientPipe, int timeOutMs) 
+        {
+            bool connected = false;
+
+            if (ClientPipe.IsConnected)
+            {
+                return true;
+            }
+
+            try
+            {
+                ClientPipe.Connect(timeOutMs);
+                connected = true;
+            }
+            catch (TimeoutException)
+            {
+                connected = false;
+            }
+            catch (System.IO.IOException)
+            {
+                connected = false;
+            }
+
+            return connected;
+        }
+
+        private void PipeReaderThrd_ProgressChanged(object sender, System.ComponentModel.ProgressChangedEventArgs e)
+        {
+            MessageBuilder RxMsg = (MessageBuilder)e.UserState;
+
+            object data = null;
+
+            string msgId = RxMsg.GetMessageID();
+
+            switch (msgId)
+            {
+
+                case MessageDefs.SMI_SHOT_DATA_MSG:
+                    data = Parser.ParseShotMessage(RxMsg);
+                    break;
+
+                case MessageDefs.SMI_SHOT_IMPACT_DATA_MSG:
+                    data = Parser.ParseImpactMessage(RxMsg);
+                    break;
+
+                case MessageDefs.SMI_SHOT_SPIN_MSG:
+                    data = Parser.ParseSpinData(RxMsg);
+                    break;
+
+                case MessageDefs.SMI_HMT_DATA_MSG:
+                    data = Parser.ParseHeadMeasurementData(RxMsg);
+                    break;
+
+                default:
+                    break;
+            }
+
+            m_RcvMsgQue.Enqueue(data);
+        }
+
+
+        private bool SendMessage(char[] msgBuf)
+        {
+            if (msgBuf.Length == 0)
+                return false;
+
+            pipeWriter.Write(msgBuf);
+            return true;
+        }
+
+        private char[] BuildShotRelatedMessage(ref ShotData shotData, string shotDataID)
+        {
+            MessageBuilder msgBld = new MessageBuilder(new MessagePair("MSGID", shotDataID));
+            msgBld.AddMessagePair("SHOT_ID", shotData.ShotID.ToString());
+            msgBld.AddMessagePair("SIMSHOT", "1");
+
+            msgBld.AddMessagePair("AZIMTHDEG", shotData.AzimuthDegrees.ToString("f2"));
+            msgBld.AddMessagePair("BACKSPIN_SPIN", shotData.BackSpinRpm.ToString("f2"));
+            msgBld.AddMessagePair("ELIVATDEG", shotData.ElevationDegrees.ToString("f2"));
+            msgBld.AddMessagePair("LM_INDEX", shotData.LMIndex.ToString());
+            msgBld.AddMessagePair("MSEC_SINCE_CONTACT", shotData.MsSinceContact.ToString());
+            msgBld.AddMessagePair("SIDESPIN_SPIN", shotData.SideSpinRpm.ToString("f2"));
+            msgBld.AddMessagePair("SPEED", shotData.SpeedMetersPerSecond.ToString("f2"));
+            msgBld.AddMessagePair("X_STARTMETERS", shotData.XstartMeters.ToString("f2"));
+            msgBld.AddMessagePair("Y_STARTMETERS", shotData.YstartMeters.ToString("f2"));
+            msgBld.AddMessagePair("Z_STARTMETERS", shotData.ZstartMeters.ToString("f2"));
+
+            shotData.TotalSpinRpm = Math.Sqrt(Math.Pow(shotData.SideSpinRpm, 2) +
+                                              Math.Pow(shotData.BackSpinRpm, 2));
+            msgBld.AddMessagePair("TOTALSPIN_SPIN", shotData.TotalSpinRpm.ToString("f2"));
+
+            return msgBld.BuildMessage();
+        }
+
+
+        private char[] BuildShotMessage(ref ShotData shotData)
+        {
+            return BuildShotRelatedMessage(ref shotData, MessageDefs.SMI_SHOT_DATA_ID);
+        }
+
+
+        private char[] BuildShotSpinMessage(ref ShotData shotData)
+        {
+            return BuildShotRelatedMessage(ref shotData, MessageDefs.SMI_SHOT_SPIN_DATA_ID);
+        }
+
+
+        private char[] BuildHMTMessage(HeadMeasurementData hmtData)
+        {
+            MessageBuilder msgBld = new MessageBuilder(new MessagePair("MSGID", MessageDefs.SMI_HMT_DATA_ID));
+
+            msgBld.AddMessagePair("SHOT_ID", m_ShotID.ToString());
+            msgBld.AddMessagePair("LM_INDEX", hmtData.LMIndex.ToString());
+            msgBld.AddMessagePair("HMT", "2");
+            msgBld.AddMessagePair("CLUBSPEED_MPH", hmtData.Speed.ToString());
+            msgBld.AddMessagePair("HPATH_DEG", hmtData.HPath.ToString());
+            msgBld.AddMessagePair("VPATH_DEG", hmtData.VPath.ToString());
+            msgBld.AddMessagePair("FACE_T_DEG", hmtData.FaceAngle.ToString());
+
+            msgBld.AddMessagePair("LIE_DEG", hmtData.Lie.ToString());
+            msgBld.AddMessagePair("LOFT_DEG", hmtData.Loft.ToString());
+            msgBld.AddMessagePair("HIMPACT_MM", hmtData.HImpact.ToString());
+            msgBld.AddMessagePair("VIMPACT_MM", hmtData.VImpact.ToString());
+            msgBld.AddMessagePair("FAXIS_DEG", hmtData.FAxisDegrees.ToString());
+            msgBld.AddMessagePair("ELOFT_DEG", hmtData.EffectiveLoftDegrees.ToString());
+            msgBld.AddMessagePair("STOP_X", hmtData.StableTopXMm.ToString());
+            msgBld.AddMessagePair("STOP_Y", hmtData.StableTopYMm.ToString());
+            msgBld.AddMessagePair("SMID_X", hmtData.StableMidXMm.ToString());
+            msgBld.AddMessagePair("SMID_Y", hmtData.StableMidYMm.ToString());
+            msgBld.AddMessagePair("SBOT_X", hmtData.StableBotXMm.ToString());
+            msgBld.AddMessagePair("SBOT_Y", hmtData.StableBotYMm.ToString());
+            msgBld.AddMessagePair("SHEEL_X", hmtData.StableHeelXMm.ToString());
+            msgBld.AddMessagePair("CLOSING_RATE_DEGSEC", hmtData.ClosingRateDegSec.ToString());
+            msgBld.AddMessagePair("SPEED_IMPACT_MPH", hmtData.ClubSpeedAtImpactMPH.ToString());
+
+
+            return msgBld.BuildMessage();
+        }
+
+        private char[] BuildLMMessage(string LMSerialNum, string Version, bool bConnected)
+        {
+            MessageBuilder msgBld = new MessageBuilder(new MessagePair("MSGID", MessageDefs.SMI_LM_EVENT_ID));
+
+            msgBld.AddMessagePair("LM_CONNECTED", (bConnected ? "YES" : "NO"));
+            msgBld.AddMessagePair("LM_ID", "0");
+            msgBld.AddMessagePair("LM_VERSION", Version);
+            msgBld.AddMessagePair("LM_SERIALNUM", LMSerialNum);
+
+            return msgBld.BuildMessage();
+        }
+    }
+}

@@ -1,0 +1,317 @@
+using System;
+
+namespace Syvirio.Lib.ForesightClientListener
+{
+    public class ForesightData
+    {
+        public int ShotID;
+        public int LMIndex;
+        public SimulatorEventId EventID;
+        public DateTime MessageReceivedTime;
+
+        public const int NOT_AVAILABLE = 0x00FFFFFF;
+
+        internal ForesightData(SimulatorEventId eventId)
+        {
+            EventID = eventId;
+            MessageReceivedTime = DateTime.Now;
+        }
+    }
+
+    public class ShotData : ForesightData
+    {
+        public double XstartMeters;
+        public double YstartMeters;
+        public double ZstartMeters;
+        public double AzimuthDegrees;
+        public double ElevationDegrees;
+        public double SpeedMetersPerSecond;
+        public double BackSpinRpm;
+        public double SideSpinRpm;
+        public double TotalSpinRpm;
+
+        public double MsSinceContact;
+
+        public ShotData():base(SimulatorEventId.ShotReceived)
+        {
+        }
+
+        public override string ToString()
+        {
+            return string.Format("Shot Event: XStart={0}, YStart={1}, ZStart={2}, Azimuth={3}, Elevation={4}, SpeedMPS={5}, BackSpin={6}, SideSpin={7}, TotalSpin={8}",
+                                  XstartMeters, YstartMeters, ZstartMeters, AzimuthDegrees, ElevationDegrees,
+                                  SpeedMetersPerSecond, BackSpinRpm, SideSpinRpm, TotalSpinRpm);
+        }
+
+    }
+
+    public class SpinData : ForesightData
+    {
+        public double BackSpinRpm;
+        public double SideSpinRpm;
+        public double TotalSpinRpm;
+
+        internal SpinData():base(SimulatorEventId.SpinReceived)
+        {
+        }
+
+        public override string ToString()
+        {
+            return string.Format("Spin Event: BackSpin={0}, SideSpin={1}, TotalSpin={2}",
+                                  BackSpinRpm, SideSpinRpm, TotalSpinRpm);
+        }        
+    }
+
+    public class ScreenImpactData : ForesightData
+    {
+        public bool ImpactScreen;
+        public double XPosOnScreen;
+        public double YPosOnScreen;
+        public double ZPosOnScreen;
+        public double TimeToImpactMs;
+        public double AzimuthDegreesAtScreen;
+        public double ElevationDegreesAtScreen;
+        public double SpeedMetersPerSecondAtScreen;
+        public double BackSpinRpm;
+        public double SideSpinRpm;
+        public double TotalSpinRpm;
+
+        public double TimeFromContactToScreenMs;
+
+        internal ScreenImpactData():base(SimulatorEventId.ScreenImpact)
+        {
+        }
+        public override string ToString()
+        {
+            return string.Format("Screen Impact Event: Impact={0}, XPos={1}, YPos={2}, ZPos={3}, TimeToImpact={4}, Azimuth={5}, Elevation={6}, Speed={7}, BackSpin={8}, SideSpin={9}, TotalSpin={10}",
+                                  ImpactScreen, XPosOnScreen, YPosOnScreen, ZPosOnScreen, TimeToImpactMs, 
+                                  AzimuthDegreesAtScreen, ElevationDegreesAtScreen, SpeedMetersPerSecondAtScreen, 
+                                  BackSpinRpm, SideSpinRpm, TotalSpinRpm);
+        }
+
+    }
+
+    public class HeadMeasurementData : ForesightData
+    {
+        public double Speed               ;
+        public double VPath               ;
+        public double HPath               ;
+        public double FaceAngle           ;
+
+        public double Lie                 ;
+
+        public double Loft               ;
+
+        public double HImpact         ;
+
+        public double VImpact         ;
+
+        public double FAxisDegrees     ;
+        
+        public double EffectiveLoftDegrees ;
+
+        //Horiz. position relative to center of club toe in mm
+        public double      StableTopXMm;    
+        
+        //Vert. position relative to center of club toe in mm
+        public double      StableTopYMm;    
+
+        //Horiz. position relative to center of club toe in mm
+        public double      StableMidXMm;    
+        
+        //Vert. position relative to center of club toe in mm
+        public double      StableMidYMm;    
+
+        //Horiz. position relative to center of club toe in mm
+        public double      StableBotXMm;    
+        
+        //Vert. position relative to center of club toe in mm
+        public double      StableBotYMm;    
+
+        //Horiz. position relative to center of club toe in mm
+        public double      StableHeelXMm;   
+        
+        //Vert. position relative to center of club toe in mm
+        public double      StableHeelYMm;    
+
+        //Closing rate for stable angles
+        public double ClosingRateDegSec;
+
+         public double ClubSpeedAtImpactMPH;
+
+
+        public HeadMeasurementData():base(SimulatorEventId.HmtDataReceived)
+        {
+        }
+
+        public override string ToString()
+        {
+            return string.Format(
+                "ClubSpeed={0}, HPath={1}, VPath={2}, FaceAngle={3}, Lie={4}, Loft={5}, HImpact={6}, VImpact={7}, FAxis={8}, ELoft={9}",
+                Speed, HPath, VPath, FaceAngle, Lie, Loft, HImpact, VImpact, FAxisDegrees, EffectiveLoftDegrees
+            );
+        }
+
+    }
+
+    public class Parser
+    {
+        // returned if item is not available
+        public const int NOT_AVAILABLE = 0x00FFFFFF;
+
+        private static double GetDoubleValue(string value)
+        {
+            return Convert.ToDouble(value);
+        }
+
+        public static ShotData ParseShotMessage(MessageBuilder RxMsg)
+        {
+            //parse the message to get and store the shot data
+                ShotData shot = new ShotData();
+                shot.EventID = SimulatorEventId.ShotReceived;
+
+                shot.ShotID = Convert.ToInt32(RxMsg.GetMessageValue("SHOT_ID"));
+            
+                shot.LMIndex = Convert.ToInt32(RxMsg.GetMessageValue("LM_INDEX"));
+            
+                shot.XstartMeters = Parser.GetDoubleValue(RxMsg.GetMessageValue("X_STARTMETERS"));
+            
+                shot.YstartMeters = Parser.GetDoubleValue(RxMsg.GetMessageValue("Y_STARTMETERS"));
+            
+                shot.ZstartMeters = Parser.GetDoubleValue(RxMsg.GetMessageValue("Z_STARTMETERS"));
+            
+                shot.AzimuthDegrees = Parser.GetDoubleValue(RxMsg.GetMessageValue("AZIMTHDEG"));
+            
+                shot.ElevationDegrees = Parser.GetDoubleValue(RxMsg.GetMessageValue("ELIVATDEG"));
+            
+                shot.SpeedMetersPerSecond = Parser.GetDoubleValue(RxMsg.GetMessageValue("SPEED"));
+
+                shot.MsSinceContact = Parser.GetDoubleValue(RxMsg.GetMessageValue("MSEC_SINCE_CONTACT"));
+
+                shot.BackSpinRpm = Parser.GetDoubleValue(RxMsg.GetMessageValue("BACKSPIN_SPIN"));
+
+                shot.SideSpinRpm = Parser.GetDoubleValue(RxMsg.GetMessageValue("SIDESPIN_SPIN"));
+
+                shot.TotalSpinRpm = Parser.GetDoubleValue(RxMsg.GetMessageValue("TOTALSPIN_SPIN"));
+
+                return shot;
+        }
+
+        public static ScreenImpactData ParseImpactMessage(MessageBuilder RxMsg)
+        {
+            //parse the message to get and store the screen impact data
+            ScreenImpactData impact = new ScreenImpactData();
+
+            impact.EventID = SimulatorEventId.ScreenImpact;
+
+            impact.ShotID = Convert.ToInt32(RxMsg.GetMessageValue("IMPACT_SHOTID"));
+
+            impact.LMIndex = Convert.ToInt32(RxMsg.GetMessageValue("IMPACT_LM_INDEX"));
+
+            impact.ImpactScreen = (RxMsg.GetMessageValue("IMPACT") == "1" ? true : false);
+
+            impact.XPosOnScreen = Parser.GetDoubleValue(RxMsg.GetMessageValue("XPOS_SCRN"));
+
+            impact.YPosOnScreen = Parser.GetDoubleValue(RxMsg.GetMessageValue("YPOS_SCRN"));
+
+            impact.ZPosOnScreen = Parser.GetDoubleValue(RxMsg.GetMessageValue("ZPOS_SCRN"));
+
+            impact.TimeToImpactMs = Parser.GetDoubleValue(RxMsg.GetMessageValue("TTIMPACT_MS"));
+
+            impact.TimeFromContactToScreenMs = Parser.GetDoubleValue(RxMsg.GetMessageValue("TFCONTACTTSCREEN_MS"));
+
+            impact.AzimuthDegreesAtScreen = Parser.GetDoubleValue(RxMsg.GetMessageValue("AZ_SCRN"));
+
+            impact.ElevationDegreesAtScreen = Parser.GetDoubleValue(RxMsg.GetMessageValue("ELEV_SCRN"));
+
+            impact.SpeedMetersPerSecondAtScreen = Parser.GetDoubleValue(RxMsg.GetMessageValue("SPEED_SCRN"));
+
+            impact.BackSpinRpm = Parser.GetDoubleValue(RxMsg.GetMessageValue("IMPACT_BACKSPIN"));
+
+            impact.SideSpinRpm = Parser.GetDoubleValue(RxMsg.GetMessageValue("IMPACT_SIDESPIN"));
+
+            impact.TotalSpinRpm = Parser.GetDoubleValue(RxMsg.GetMessageValue("IMPACT_TOTALSPIN"));
+
+            return impact;
+        }
+
+        public static SpinData ParseSpinData(MessageBuilder RxMsg)
+        {
+            //parse the message to get and store the spin data
+            SpinData spin = new SpinData();
+
+            spin.EventID = SimulatorEventId.SpinReceived;
+
+            spin.ShotID = Convert.ToInt32(RxMsg.GetMessageValue("SHOT_ID"));
+
+            spin.LMIndex = Convert.ToInt32(RxMsg.GetMessageValue("LM_INDEX"));
+
+            spin.BackSpinRpm = Parser.GetDoubleValue(RxMsg.GetMessageValue("BACKSPIN_SPIN"));
+
+            spin.SideSpinRpm = Parser.GetDoubleValue(RxMsg.GetMessageValue("SIDESPIN_SPIN"));
+
+            spin.TotalSpinRpm = Parser.GetDoubleValue(RxMsg.GetMessageValue("TOTALSPIN_SPIN"));
+
+            return spin;
+        }
+
+        public static HeadMeasurementData ParseHeadMeasurementData(MessageBuilder RxMsg)
+        {
+            //parse the message to get and store the head measurement data
+            HeadMeasurementData hmt = new HeadMeasurementData();
+
+            hmt.EventID = SimulatorEventId.HmtDataReceived;
+
+            hmt.ShotID = Convert.ToInt32(RxMsg.GetMessageValue("SHOT_ID"));
+            hmt.LMIndex = Convert.ToInt32(RxMsg.GetMessageValue("LM_INDEX"));
+
+            hmt.Speed = Parser.GetDoubleValue(RxMsg.GetMessageValue("CLUBSPEED_MPH"));
+            hmt.FaceAngle = Parser.GetDoubleValue(RxMsg.GetMessageValue("FACE_T_DEG"));
+            hmt.HPath = Parser.GetDoubleValue(RxMsg.GetMessageValue("HPATH_DEG"));
+            hmt.VPath = Parser.GetDoubleValue(RxMsg.GetMessageValue("VPATH_DEG"));
+
+            // now look if we have anything past that... several optional fields
+            if (RxMsg.GetMessageValue("LIE_DEG") != null)
+            {
+            hmt.Lie = Parser.GetDoubleValue(RxMsg.GetMessageValue("LIE_DEG"));
+            hmt.Loft = Parser.GetDoubleValue(RxMsg.GetMessageValue("LOFT_DEG"));
+            hmt.HImpact = Parser.GetDoubleValue(RxMsg.GetMessageValue("HIMPACT_MM"));
+            hmt.VImpact = Parser.GetDoubleValue(RxMsg.GetMessageValue("VIMPACT_MM"));
+            hmt.FAxisDegrees = Parser.GetDoubleValue(RxMsg.GetMessageValue("FAXIS_DEG"));
+            hmt.EffectiveLoftDegrees = Parser.GetDoubleValue(RxMsg.GetMessageValue("ELOFT_DEG"));
+            hmt.StableTopXMm = Parser.GetDoubleValue(RxMsg.GetMessageValue("STOP_X"));
+            hmt.StableTopYMm = Parser.GetDoubleValue(RxMsg.GetMessageValue("STOP_Y"));
+            hmt.StableMidXMm = Parser.GetDoubleValue(RxMsg.GetMessageValue("SMID_X"));
+            hmt.StableMidYMm = Parser.GetDoubleValue(RxMsg.GetMessageValue("SMID_Y"));
+            hmt.StableBotXMm = Parser.GetDoubleValue(RxMsg.GetMessageValue("SBOT_X"));
+            hmt.StableBotYMm = Parser.GetDoubleValue(RxMsg.GetMessageValue("SBOT_Y"));
+            hmt.StableHeelXMm = Parser.GetDoubleValue(RxMsg.GetMessageValue("SHEEL_X"));
+            hmt.StableHeelYMm = Parser.GetDoubleValue(RxMsg.GetMessageValue("SHEEL_Y"));
+            hmt.ClosingRateDegSec = Parser.GetDoubleValue(RxMsg.GetMessageValue("CLOSING_RATE_DEGSEC"));
+            hmt.ClubSpeedAtImpactMPH = Parser.GetDoubleValue(RxMsg.GetMessageValue("SPEED_IMPACT_MPH"));
+            }
+            else
+                {
+                    hmt.Lie = Parser.NOT_AVAILABLE;                
+                    hmt.Loft = Parser.NOT_AVAILABLE;
+                    hmt.HImpact = Parser.NOT_AVAILABLE;
+                    hmt.VImpact = Parser.NOT_AVAILABLE;
+                    hmt.FAxisDegrees = Parser.NOT_AVAILABLE;
+                    hmt.EffectiveLoftDegrees = Parser.NOT_AVAILABLE;
+                    hmt.StableTopXMm = Parser.NOT_AVAILABLE;
+                    hmt.StableTopYMm = Parser.NOT_AVAILABLE;
+                    hmt.StableBotXMm = Parser.NOT_AVAILABLE;
+                    hmt.StableBotYMm = Parser.NOT_AVAILABLE;
+                    hmt.StableMidXMm = Parser.NOT_AVAILABLE;
+                    hmt.StableMidYMm = Parser.NOT_AVAILABLE;
+                    hmt.StableHeelXMm = Parser.NOT_AVAILABLE;
+                    hmt.StableHeelYMm = Parser.NOT_AVAILABLE;
+                    hmt.ClosingRateDegSec = Parser.NOT_AVAILABLE;
+                    hmt.ClubSpeedAtImpactMPH = Parser.NOT_AVAILABLE;
+                }
+
+
+            return hmt;
+        }
+    }
+}
