@@ -1482,12 +1482,15 @@ namespace Syvirio.Lib.ForesightClient
             // looks stupid but is to mimic the underlying data mixing shot with HMT data and also 
             // provide backwards compatibility
             var hmtData = new HeadMeasurementData();
-            // Only the fields copied here carry values. Every other field of the result keeps its
-            // default: EventID is Unknown (0), and the remaining numbers, including LMIndex, are
-            // 0.
+            // Every field of the replay layout is copied. The fields it lacks keep their default:
+            // EventID is Unknown (0), ClosingRateDegSec and ClubSpeedAtImpactMPH are 0.
             hmtData.Speed = data.Speed; hmtData.HPath = data.HPath; hmtData.VPath = data.VPath; hmtData.FaceAngle = data.FaceAngle;
             hmtData.Lie = data.Lie; hmtData.Loft = data.Loft; hmtData.HImpact = data.HImpact; hmtData.VImpact = data.VImpact;
+            hmtData.FAxisDegrees = data.FAxisDegrees; hmtData.EffectiveLoftDegrees = data.EffectiveLoftDegrees;
+            hmtData.StableTopXMm = data.StableTopXMm; hmtData.StableTopYMm = data.StableTopYMm; hmtData.StableMidXMm = data.StableMidXMm; hmtData.StableMidYMm = data.StableMidYMm;
+            hmtData.StableBotXMm = data.StableBotXMm; hmtData.StableBotYMm = data.StableBotYMm; hmtData.StableHeelXMm = data.StableHeelXMm; hmtData.StableHeelYMm = data.StableHeelYMm;
             hmtData.ShotID = data.ShotID;
+            hmtData.LMIndex = data.LMIndex;
             return hmtData;
         }
 
