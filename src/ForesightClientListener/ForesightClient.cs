@@ -21,7 +21,6 @@ namespace Syvirio.Lib.ForesightClientListener
         private static string m_ConTickLock = "Lock";   // used for state checking to allow GC 
 
         private int m_ConnCnt = 0;
-        private int m_ShotID = 0;
 
         private const string RX_PIPE_NAME = "FS_SIM_SERVER_PIPE_TX";
         private const string TX_PIPE_NAME = "FS_SIM_SERVER_PIPE_RX";
@@ -328,7 +327,7 @@ namespace Syvirio.Lib.ForesightClientListener
         {
             MessageBuilder msgBld = new MessageBuilder(new MessagePair("MSGID", MessageDefs.SMI_HMT_DATA_ID));
 
-            msgBld.AddMessagePair("SHOT_ID", m_ShotID.ToString());
+            msgBld.AddMessagePair("SHOT_ID", hmtData.ShotID.ToString());
             msgBld.AddMessagePair("LM_INDEX", hmtData.LMIndex.ToString());
             msgBld.AddMessagePair("HMT", "2");
             msgBld.AddMessagePair("CLUBSPEED_MPH", hmtData.Speed.ToString());
@@ -349,6 +348,7 @@ namespace Syvirio.Lib.ForesightClientListener
             msgBld.AddMessagePair("SBOT_X", hmtData.StableBotXMm.ToString());
             msgBld.AddMessagePair("SBOT_Y", hmtData.StableBotYMm.ToString());
             msgBld.AddMessagePair("SHEEL_X", hmtData.StableHeelXMm.ToString());
+            msgBld.AddMessagePair("SHEEL_Y", hmtData.StableHeelYMm.ToString());
             msgBld.AddMessagePair("CLOSING_RATE_DEGSEC", hmtData.ClosingRateDegSec.ToString());
             msgBld.AddMessagePair("SPEED_IMPACT_MPH", hmtData.ClubSpeedAtImpactMPH.ToString());
 

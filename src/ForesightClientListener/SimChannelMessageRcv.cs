@@ -23,8 +23,8 @@ namespace Syvirio.Lib.ForesightClientListener
             bool TimedOut = false;
             DateTime WaitStartTime = DateTime.Now;
 
-            // m_WaitOK is kept from the last call, so once it is true, later calls return true
-            // without waiting.
+            // Each call waits for its own signal; a signal consumed by an earlier call does not count.
+            m_WaitOK = false;
             while (((m_WaitOK == false) ) && (TimedOut==false ))
             {
                 try
