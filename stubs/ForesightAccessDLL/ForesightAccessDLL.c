@@ -222,6 +222,11 @@ static Flight MakeFlight(const BallFlightStart* launch)
     return flight;
 }
 
+static double TotalSpin(const BallFlightStart* launch)
+{
+    return sqrt(launch->BackSpinRpm * launch->BackSpinRpm + launch->SideSpinRpm * launch->SideSpinRpm);
+}
+
 static void FlightVelocity(const Flight* flight, double* vx, double* vy, double* vz)
 {
     double speed = flight->Launch.BallSpeedMeterPerSec;
@@ -266,8 +271,7 @@ static BallPosition PositionAt(const Flight* flight, double t)
     pos.Vx = (float)vx;
     pos.Vy = (float)vy;
     pos.Vz = (float)(vz - GRAVITY * t);
-    pos.S = (float)sqrt(flight->Launch.BackSpinRpm * flight->Launch.BackSpinRpm +
-                        flight->Launch.SideSpinRpm * flight->Launch.SideSpinRpm);
+    pos.S = (float)TotalSpin(&flight->Launch);
     pos.Spin = 1;
     pos.InUse = 1;
     return pos;
@@ -419,14 +423,13 @@ int FS_Shutdown(uint32_t reserved)
 
 int FS_GetHMTSerialNumber(int lmIndex, int32_t* hmtSerialNumber)
 {
+    *hmtSerialNumber = (int32_t)0xFFFFFFFF;
     if (!m_Initialized)
     {
-        *hmtSerialNumber = (int32_t)0xFFFFFFFF;
         return FS_NOT_INITALIZED;
     }
     if (lmIndex != 0)
     {
-        *hmtSerialNumber = (int32_t)0xFFFFFFFF;
         return FS_NO_LAUNCH_MON;
     }
     *hmtSerialNumber = DEVICE_HMT_SERIAL;
@@ -566,7 +569,6 @@ int FS_GetRechargeRequestCode(int lmIndex, RechargeableShotCountData* countData)
     {
         return result;
     }
-    memset(countData->CountData, 0, sizeof(countData->CountData));
     snprintf(countData->CountData, sizeof(countData->CountData), "%s-%04d", DEVICE_SERIAL, m_ShotsRemaining);
     return FS_SUCCESS;
 }
@@ -597,7 +599,7 @@ int FS_StandInSwing(const BallFlightStart* launch, const HeadMeasurementData* cl
     m_ShotsRemaining--;
 
     int shotID = m_NextShotID++;
-    double totalSpin = sqrt(launch->BackSpinRpm * launch->BackSpinRpm + launch->SideSpinRpm * launch->SideSpinRpm);
+    double totalSpin = TotalSpin(launch);
 
     memset(&m_LastShot, 0, sizeof(m_LastShot));
     m_LastShot.EventID = SHOT_RECEIVED;
