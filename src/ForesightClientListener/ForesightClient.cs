@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Threading;
 using System.Security.Principal;
 using System.IO;
@@ -15,7 +16,7 @@ namespace Syvirio.Lib.ForesightClientListener
         private StreamWriter pipeWriter;
 
         private PipeReader m_PipeReaderThrd;
-        private ReceiveMsgWaitQueue m_RcvMsgQue;
+        private ReceiveMsgWaitQueue m_RcvMsgQue = new ReceiveMsgWaitQueue();
 
         private bool m_ConnectionTickRunning;       // used for state checking to allow running GC 
         private static string m_ConTickLock = "Lock";   // used for state checking to allow GC 
@@ -27,6 +28,8 @@ namespace Syvirio.Lib.ForesightClientListener
 
         private NamedPipeClientStream clientRxPipe = null;
         private NamedPipeClientStream clientTxPipe = null;
+
+        private string m_ServerName;
 
 
         // default constructor
@@ -44,17 +47,16 @@ namespace Syvirio.Lib.ForesightClientListener
         private void Initialize(string serverName)
         {
             // initialize the pipes and stream
+            m_ServerName = serverName;
             clientRxPipe = new NamedPipeClientStream(serverName, RX_PIPE_NAME, PipeDirection.InOut, PipeOptions.None, TokenImpersonationLevel.Impersonation);
             clientTxPipe = new NamedPipeClientStream(serverName, TX_PIPE_NAME, PipeDirection.InOut, PipeOptions.None, TokenImpersonationLevel.Impersonation);
             pipeReader = new System.IO.StreamReader(clientRxPipe);
             pipeWriter = new System.IO.StreamWriter(clientTxPipe);
-
-            m_RcvMsgQue = new ReceiveMsgWaitQueue();
         }
        
         public bool ConnectAndStartRead()
         {
-            bool con = false;
+            bool con = isConnected;
 
             // check a lock variable so when we are in the process of connecting, we don't get a garbage 
             // collect that disposes of the system before we are done
@@ -123,19 +125,23 @@ namespace Syvirio.Lib.ForesightClientListener
             if (clientRxPipe.IsConnected)
             {
                 pipeReader.Close();
-                clientRxPipe.Close();
             }
+            clientRxPipe.Close();
 
             if (clientTxPipe.IsConnected)
             {
                 pipeWriter.Close();
-                clientTxPipe.Close();
             }
+            clientTxPipe.Close();
             if (m_PipeReaderThrd != null)
             {
                 m_PipeReaderThrd.StopReaderThread();
                 m_PipeReaderThrd = null;
             }
+
+            // closed pipes can't connect again, so make new ones for the next ConnectAndStartRead
+            isConnected = false;
+            Initialize(m_ServerName);
 
             lock (m_ConTickLock)
             {
@@ -159,7 +165,11 @@ namespace Syvirio.Lib.ForesightClientListener
             {
                 if (m_RcvMsgQue.Count > 0)
                 {
-                    data = m_RcvMsgQue.Dequeue();
+                    // the reader thread enqueues under the same lock
+                    lock (m_RcvMsgQue.SyncRoot)
+                    {
+                        data = m_RcvMsgQue.Dequeue();
+                    }
 
                     if (data is ForesightData)
                     {
@@ -273,7 +283,10 @@ namespace Syvirio.Lib.ForesightClientListener
                     break;
             }
 
-            m_RcvMsgQue.Enqueue(data);
+            lock (m_RcvMsgQue.SyncRoot)
+            {
+                m_RcvMsgQue.Enqueue(data);
+            }
         }
 
 
@@ -292,20 +305,20 @@ namespace Syvirio.Lib.ForesightClientListener
             msgBld.AddMessagePair("SHOT_ID", shotData.ShotID.ToString());
             msgBld.AddMessagePair("SIMSHOT", "1");
 
-            msgBld.AddMessagePair("AZIMTHDEG", shotData.AzimuthDegrees.ToString("f2"));
-            msgBld.AddMessagePair("BACKSPIN_SPIN", shotData.BackSpinRpm.ToString("f2"));
-            msgBld.AddMessagePair("ELIVATDEG", shotData.ElevationDegrees.ToString("f2"));
+            msgBld.AddMessagePair("AZIMTHDEG", shotData.AzimuthDegrees.ToString("f2", CultureInfo.InvariantCulture));
+            msgBld.AddMessagePair("BACKSPIN_SPIN", shotData.BackSpinRpm.ToString("f2", CultureInfo.InvariantCulture));
+            msgBld.AddMessagePair("ELIVATDEG", shotData.ElevationDegrees.ToString("f2", CultureInfo.InvariantCulture));
             msgBld.AddMessagePair("LM_INDEX", shotData.LMIndex.ToString());
-            msgBld.AddMessagePair("MSEC_SINCE_CONTACT", shotData.MsSinceContact.ToString());
-            msgBld.AddMessagePair("SIDESPIN_SPIN", shotData.SideSpinRpm.ToString("f2"));
-            msgBld.AddMessagePair("SPEED", shotData.SpeedMetersPerSecond.ToString("f2"));
-            msgBld.AddMessagePair("X_STARTMETERS", shotData.XstartMeters.ToString("f2"));
-            msgBld.AddMessagePair("Y_STARTMETERS", shotData.YstartMeters.ToString("f2"));
-            msgBld.AddMessagePair("Z_STARTMETERS", shotData.ZstartMeters.ToString("f2"));
+            msgBld.AddMessagePair("MSEC_SINCE_CONTACT", shotData.MsSinceContact.ToString(CultureInfo.InvariantCulture));
+            msgBld.AddMessagePair("SIDESPIN_SPIN", shotData.SideSpinRpm.ToString("f2", CultureInfo.InvariantCulture));
+            msgBld.AddMessagePair("SPEED", shotData.SpeedMetersPerSecond.ToString("f2", CultureInfo.InvariantCulture));
+            msgBld.AddMessagePair("X_STARTMETERS", shotData.XstartMeters.ToString("f2", CultureInfo.InvariantCulture));
+            msgBld.AddMessagePair("Y_STARTMETERS", shotData.YstartMeters.ToString("f2", CultureInfo.InvariantCulture));
+            msgBld.AddMessagePair("Z_STARTMETERS", shotData.ZstartMeters.ToString("f2", CultureInfo.InvariantCulture));
 
             shotData.TotalSpinRpm = Math.Sqrt(Math.Pow(shotData.SideSpinRpm, 2) +
                                               Math.Pow(shotData.BackSpinRpm, 2));
-            msgBld.AddMessagePair("TOTALSPIN_SPIN", shotData.TotalSpinRpm.ToString("f2"));
+            msgBld.AddMessagePair("TOTALSPIN_SPIN", shotData.TotalSpinRpm.ToString("f2", CultureInfo.InvariantCulture));
 
             return msgBld.BuildMessage();
         }
@@ -330,27 +343,27 @@ namespace Syvirio.Lib.ForesightClientListener
             msgBld.AddMessagePair("SHOT_ID", hmtData.ShotID.ToString());
             msgBld.AddMessagePair("LM_INDEX", hmtData.LMIndex.ToString());
             msgBld.AddMessagePair("HMT", "2");
-            msgBld.AddMessagePair("CLUBSPEED_MPH", hmtData.Speed.ToString());
-            msgBld.AddMessagePair("HPATH_DEG", hmtData.HPath.ToString());
-            msgBld.AddMessagePair("VPATH_DEG", hmtData.VPath.ToString());
-            msgBld.AddMessagePair("FACE_T_DEG", hmtData.FaceAngle.ToString());
+            msgBld.AddMessagePair("CLUBSPEED_MPH", hmtData.Speed.ToString(CultureInfo.InvariantCulture));
+            msgBld.AddMessagePair("HPATH_DEG", hmtData.HPath.ToString(CultureInfo.InvariantCulture));
+            msgBld.AddMessagePair("VPATH_DEG", hmtData.VPath.ToString(CultureInfo.InvariantCulture));
+            msgBld.AddMessagePair("FACE_T_DEG", hmtData.FaceAngle.ToString(CultureInfo.InvariantCulture));
 
-            msgBld.AddMessagePair("LIE_DEG", hmtData.Lie.ToString());
-            msgBld.AddMessagePair("LOFT_DEG", hmtData.Loft.ToString());
-            msgBld.AddMessagePair("HIMPACT_MM", hmtData.HImpact.ToString());
-            msgBld.AddMessagePair("VIMPACT_MM", hmtData.VImpact.ToString());
-            msgBld.AddMessagePair("FAXIS_DEG", hmtData.FAxisDegrees.ToString());
-            msgBld.AddMessagePair("ELOFT_DEG", hmtData.EffectiveLoftDegrees.ToString());
-            msgBld.AddMessagePair("STOP_X", hmtData.StableTopXMm.ToString());
-            msgBld.AddMessagePair("STOP_Y", hmtData.StableTopYMm.ToString());
-            msgBld.AddMessagePair("SMID_X", hmtData.StableMidXMm.ToString());
-            msgBld.AddMessagePair("SMID_Y", hmtData.StableMidYMm.ToString());
-            msgBld.AddMessagePair("SBOT_X", hmtData.StableBotXMm.ToString());
-            msgBld.AddMessagePair("SBOT_Y", hmtData.StableBotYMm.ToString());
-            msgBld.AddMessagePair("SHEEL_X", hmtData.StableHeelXMm.ToString());
-            msgBld.AddMessagePair("SHEEL_Y", hmtData.StableHeelYMm.ToString());
-            msgBld.AddMessagePair("CLOSING_RATE_DEGSEC", hmtData.ClosingRateDegSec.ToString());
-            msgBld.AddMessagePair("SPEED_IMPACT_MPH", hmtData.ClubSpeedAtImpactMPH.ToString());
+            msgBld.AddMessagePair("LIE_DEG", hmtData.Lie.ToString(CultureInfo.InvariantCulture));
+            msgBld.AddMessagePair("LOFT_DEG", hmtData.Loft.ToString(CultureInfo.InvariantCulture));
+            msgBld.AddMessagePair("HIMPACT_MM", hmtData.HImpact.ToString(CultureInfo.InvariantCulture));
+            msgBld.AddMessagePair("VIMPACT_MM", hmtData.VImpact.ToString(CultureInfo.InvariantCulture));
+            msgBld.AddMessagePair("FAXIS_DEG", hmtData.FAxisDegrees.ToString(CultureInfo.InvariantCulture));
+            msgBld.AddMessagePair("ELOFT_DEG", hmtData.EffectiveLoftDegrees.ToString(CultureInfo.InvariantCulture));
+            msgBld.AddMessagePair("STOP_X", hmtData.StableTopXMm.ToString(CultureInfo.InvariantCulture));
+            msgBld.AddMessagePair("STOP_Y", hmtData.StableTopYMm.ToString(CultureInfo.InvariantCulture));
+            msgBld.AddMessagePair("SMID_X", hmtData.StableMidXMm.ToString(CultureInfo.InvariantCulture));
+            msgBld.AddMessagePair("SMID_Y", hmtData.StableMidYMm.ToString(CultureInfo.InvariantCulture));
+            msgBld.AddMessagePair("SBOT_X", hmtData.StableBotXMm.ToString(CultureInfo.InvariantCulture));
+            msgBld.AddMessagePair("SBOT_Y", hmtData.StableBotYMm.ToString(CultureInfo.InvariantCulture));
+            msgBld.AddMessagePair("SHEEL_X", hmtData.StableHeelXMm.ToString(CultureInfo.InvariantCulture));
+            msgBld.AddMessagePair("SHEEL_Y", hmtData.StableHeelYMm.ToString(CultureInfo.InvariantCulture));
+            msgBld.AddMessagePair("CLOSING_RATE_DEGSEC", hmtData.ClosingRateDegSec.ToString(CultureInfo.InvariantCulture));
+            msgBld.AddMessagePair("SPEED_IMPACT_MPH", hmtData.ClubSpeedAtImpactMPH.ToString(CultureInfo.InvariantCulture));
 
 
             return msgBld.BuildMessage();

@@ -18,7 +18,7 @@ namespace Syvirio.Lib.ForesightClientListener
 
         public MessageBuilder(char[] MsgFromSDK) 
         {
-            byte[] bytes = new byte[MsgFromSDK.Length];
+            byte[] bytes = new byte[m_utf8.GetByteCount(MsgFromSDK)];
             m_utf8.GetBytes(MsgFromSDK, 0, MsgFromSDK.Length, bytes, 0);
 
             string MsgStr = m_utf8.GetString(bytes);

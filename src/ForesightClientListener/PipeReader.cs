@@ -25,8 +25,8 @@ namespace Syvirio.Lib.ForesightClientListener
             WorkerReportsProgress = true;
             //allow a backgroundworker instance to be cancelled.
             WorkerSupportsCancellation = true;
-            // m_PipeReader must be set before StartReaderThread, or every read throws and the loop
-            // spins.
+            // m_PipeReader must be set before StartReaderThread, or the first read throws and ends
+            // the thread.
             DoWork += new DoWorkEventHandler(PipeReader_DoWork);
         }
 
@@ -61,7 +61,7 @@ namespace Syvirio.Lib.ForesightClientListener
         /// <param name="e"></param>
         void PipeReader_DoWork(object sender, DoWorkEventArgs e)
         {
-            //keep reading from pipe until program shuts.
+            //keep reading from pipe until program shuts or the pipe ends.
             while (!m_ShutdownThread && !e.Cancel)
             {
                 // A fresh buffer each pass, since the MessageBuilder handed to ReportProgress
@@ -69,8 +69,8 @@ namespace Syvirio.Lib.ForesightClientListener
                 char[] rxMsgBuffer = new char[MessageDefs.MAX_MSG_BUFFER];
                 int numOfChars = 0;
 
-                // Any read failure is swallowed and the loop retries at once; a broken pipe keeps
-                // looping until stopped.
+                // A read failure ends the loop and reaches RunWorkerCompleted as its Error; the end
+                // of the stream, when the writing side closes the pipe, ends it too.
                 try
                 {
                     numOfChars = m_PipeReader.Read(rxMsgBuffer, 0, rxMsgBuffer.Length);
@@ -88,9 +88,14 @@ namespace Syvirio.Lib.ForesightClientListener
                         MessageBuilder currMsg = new MessageBuilder(rxMsgBuffer);
                         ReportProgress(0, currMsg);
                     }
+                    else
+                    {
+                        break;
+                    }
                 }
                 catch (Exception)
                 {
+                    throw;
                 }
             }
         }

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 namespace Syvirio.Lib.ForesightClientListener
 {
@@ -161,7 +162,7 @@ namespace Syvirio.Lib.ForesightClientListener
 
         private static double GetDoubleValue(string value)
         {
-            return Convert.ToDouble(value);
+            return Convert.ToDouble(value, CultureInfo.InvariantCulture);
         }
 
         public static ShotData ParseShotMessage(MessageBuilder RxMsg)

@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
 using System.Threading;
 using Syvirio.Lib.ForesightClientListener;
 using Xunit;
@@ -37,6 +39,24 @@ namespace Syvirio.Tests
                 Assert.True(sim.WaitForLine("client connected"));
                 Assert.True(client.Disconnect());
                 Assert.True(sim.HasExited(10000));
+            }
+        }
+
+        [Fact]
+        public void ConnectAndStartRead_AfterDisconnectConnectsAgain()
+        {
+            ForesightClient client = new ForesightClient();
+            using (FsSimStandIn sim = new FsSimStandIn())
+            {
+                Assert.True(client.ConnectAndStartRead());
+                Assert.True(client.Disconnect());
+                Assert.True(sim.HasExited(10000));
+            }
+            using (FsSimStandIn sim = new FsSimStandIn())
+            {
+                Assert.True(client.ConnectAndStartRead());
+                Assert.True(sim.WaitForLine("client connected"));
+                Assert.True(client.Disconnect());
             }
         }
 
@@ -97,8 +117,8 @@ namespace Syvirio.Tests
                 Assert.True(client.SendShotMessage(ref shot));
                 Assert.Equal(500.0, shot.TotalSpinRpm);
                 Assert.True(sim.WaitForLine("MSGID=100"));
-                Assert.True(sim.WaitForLine("TOTALSPIN_SPIN=" + 500.0.ToString("f2")));
-                Assert.True(sim.WaitForLine("SPEED=" + 61.25.ToString("f2")));
+                Assert.True(sim.WaitForLine("TOTALSPIN_SPIN=500.00"));
+                Assert.True(sim.WaitForLine("SPEED=61.25"));
 
                 Assert.True(client.SendSpinMessage(ref shot));
                 Assert.True(sim.WaitForLine("MSGID=101"));
@@ -109,12 +129,43 @@ namespace Syvirio.Tests
                 Assert.True(client.SendHMTMessage(hmt));
                 Assert.True(sim.WaitForLine("MSGID=107"));
                 Assert.True(sim.WaitForLine("SHOT_ID=7"));
-                Assert.True(sim.WaitForLine("SHEEL_Y=" + 2.5.ToString()));
+                Assert.True(sim.WaitForLine("SHEEL_Y=2.5"));
 
                 Assert.True(client.SendIsConnectedMessage());
                 Assert.True(sim.WaitForLine("MSGID=102"));
                 Assert.True(sim.WaitForLine("LM_CONNECTED=YES"));
                 client.Disconnect();
+            }
+        }
+
+        [Fact]
+        public void ReceiveAndSend_UseADecimalPointUnderACommaCulture()
+        {
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                using (FsSimStandIn sim = new FsSimStandIn())
+                {
+                    ForesightClient client = new ForesightClient();
+                    Assert.True(client.ConnectAndStartRead());
+                    ShotData shot = Assert.IsType<ShotData>(ReadEvents(client, 1)[0]);
+                    Assert.Equal(60.5, shot.SpeedMetersPerSecond);
+
+                    shot.MsSinceContact = 12.5;
+                    Assert.True(client.SendShotMessage(ref shot));
+                    Assert.True(sim.WaitForLine("SPEED=60.50"));
+                    Assert.True(sim.WaitForLine("MSEC_SINCE_CONTACT=12.5"));
+                    HeadMeasurementData hmt = new HeadMeasurementData();
+                    hmt.StableHeelYMm = 2.5;
+                    Assert.True(client.SendHMTMessage(hmt));
+                    Assert.True(sim.WaitForLine("SHEEL_Y=2.5"));
+                    client.Disconnect();
+                }
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
             }
         }
 
@@ -141,6 +192,33 @@ namespace Syvirio.Tests
             Assert.Equal("205", message.GetMessageID());
             Assert.Equal("4", message.GetMessageValue("SHOT_ID"));
             Assert.Null(message.GetMessageValue("NO_NEWLINE"));
+        }
+
+        [Fact]
+        public void MessageBuilder_KeepsNonAsciiValues()
+        {
+            MessageBuilder message = new MessageBuilder("MSGID=102\nLM_SERIALNUM=Größe-µ\n".ToCharArray());
+
+            Assert.Equal("Größe-µ", message.GetMessageValue("LM_SERIALNUM"));
+        }
+
+        [Fact]
+        public void PipeReader_EndsAtEndOfStreamAndReportsAReadError()
+        {
+            foreach (StreamReader source in new StreamReader[] { new StreamReader(new MemoryStream()), null })
+            {
+                PipeReader reader = new PipeReader();
+                reader.m_PipeReader = source;
+                ManualResetEventSlim completed = new ManualResetEventSlim();
+                Exception error = null;
+                reader.RunWorkerCompleted += (sender, e) => { error = e.Error; completed.Set(); };
+                reader.StartReaderThread();
+                bool ended = completed.Wait(5000);
+                reader.StopReaderThread();
+
+                Assert.True(ended);
+                Assert.Equal(source == null, error is NullReferenceException);
+            }
         }
 
         [Fact]
