@@ -17,15 +17,9 @@ namespace Syvirio.Lib.ForesightClientListener
         public void AddToQueue(SimChannelMessageRcv SimRxMsg)
         {
             // Enqueue works on some base class method.
-            Object obj = base.SyncRoot;
-            System.Threading.Monitor.Enter(obj);
-            try
+            lock (SyncRoot)
             {
                 this.Enqueue(SimRxMsg);
-            }
-            finally
-            {
-                System.Threading.Monitor.Exit(obj);
             }
         }
 
@@ -33,10 +27,8 @@ namespace Syvirio.Lib.ForesightClientListener
         {
             // Null means nobody is waiting.
             SimChannelMessageRcv MsgReturnedFromQueue = null;
-            Object obj = base.SyncRoot;
 
-            System.Threading.Monitor.Enter(obj);
-            try
+            lock (SyncRoot)
             {
                 // Count is checked under the same lock, so an empty queue gives null instead of
                 // throwing.
@@ -51,10 +43,6 @@ namespace Syvirio.Lib.ForesightClientListener
                         // do nothing
                     }
                 }
-            }
-            finally
-            {
-                System.Threading.Monitor.Exit(obj);
             }
             return MsgReturnedFromQueue;
         }
