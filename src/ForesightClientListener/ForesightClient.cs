@@ -301,24 +301,24 @@ namespace Syvirio.Lib.ForesightClientListener
 
         private char[] BuildShotRelatedMessage(ref ShotData shotData, string shotDataID)
         {
-            MessageBuilder msgBld = new MessageBuilder(new MessagePair("MSGID", shotDataID));
-            msgBld.AddMessagePair("SHOT_ID", shotData.ShotID.ToString());
-            msgBld.AddMessagePair("SIMSHOT", "1");
+            MessageBuilder msgBld = new MessageBuilder(new MessagePair(MessageDefs.SMI_MSG_ID_TAG, shotDataID));
+            msgBld.AddMessagePair(MessageDefs.SMF_SHOT_ID, shotData.ShotID.ToString());
+            msgBld.AddMessagePair(MessageDefs.SMF_SIMULATOR_SHOT, "1");
 
-            msgBld.AddMessagePair("AZIMTHDEG", shotData.AzimuthDegrees.ToString("f2", CultureInfo.InvariantCulture));
-            msgBld.AddMessagePair("BACKSPIN_SPIN", shotData.BackSpinRpm.ToString("f2", CultureInfo.InvariantCulture));
-            msgBld.AddMessagePair("ELIVATDEG", shotData.ElevationDegrees.ToString("f2", CultureInfo.InvariantCulture));
-            msgBld.AddMessagePair("LM_INDEX", shotData.LMIndex.ToString());
-            msgBld.AddMessagePair("MSEC_SINCE_CONTACT", shotData.MsSinceContact.ToString(CultureInfo.InvariantCulture));
-            msgBld.AddMessagePair("SIDESPIN_SPIN", shotData.SideSpinRpm.ToString("f2", CultureInfo.InvariantCulture));
-            msgBld.AddMessagePair("SPEED", shotData.SpeedMetersPerSecond.ToString("f2", CultureInfo.InvariantCulture));
-            msgBld.AddMessagePair("X_STARTMETERS", shotData.XstartMeters.ToString("f2", CultureInfo.InvariantCulture));
-            msgBld.AddMessagePair("Y_STARTMETERS", shotData.YstartMeters.ToString("f2", CultureInfo.InvariantCulture));
-            msgBld.AddMessagePair("Z_STARTMETERS", shotData.ZstartMeters.ToString("f2", CultureInfo.InvariantCulture));
+            msgBld.AddMessagePair(MessageDefs.SMF_AZIMUTH_DEG, shotData.AzimuthDegrees.ToString("f2", CultureInfo.InvariantCulture));
+            msgBld.AddMessagePair(MessageDefs.SMF_BACK_SPIN_RPM, shotData.BackSpinRpm.ToString("f2", CultureInfo.InvariantCulture));
+            msgBld.AddMessagePair(MessageDefs.SMF_ELEVATION_DEG, shotData.ElevationDegrees.ToString("f2", CultureInfo.InvariantCulture));
+            msgBld.AddMessagePair(MessageDefs.SMF_LM_INDEX, shotData.LMIndex.ToString());
+            msgBld.AddMessagePair(MessageDefs.SMF_MSEC_SINCE_CONTACT, shotData.MsSinceContact.ToString(CultureInfo.InvariantCulture));
+            msgBld.AddMessagePair(MessageDefs.SMF_SIDE_SPIN_RPM, shotData.SideSpinRpm.ToString("f2", CultureInfo.InvariantCulture));
+            msgBld.AddMessagePair(MessageDefs.SMF_SPEED_METERS_SEC, shotData.SpeedMetersPerSecond.ToString("f2", CultureInfo.InvariantCulture));
+            msgBld.AddMessagePair(MessageDefs.SMF_XSTART_METERS, shotData.XstartMeters.ToString("f2", CultureInfo.InvariantCulture));
+            msgBld.AddMessagePair(MessageDefs.SMF_YSTART_METERS, shotData.YstartMeters.ToString("f2", CultureInfo.InvariantCulture));
+            msgBld.AddMessagePair(MessageDefs.SMF_ZSTART_METERS, shotData.ZstartMeters.ToString("f2", CultureInfo.InvariantCulture));
 
             shotData.TotalSpinRpm = Math.Sqrt(Math.Pow(shotData.SideSpinRpm, 2) +
                                               Math.Pow(shotData.BackSpinRpm, 2));
-            msgBld.AddMessagePair("TOTALSPIN_SPIN", shotData.TotalSpinRpm.ToString("f2", CultureInfo.InvariantCulture));
+            msgBld.AddMessagePair(MessageDefs.SMF_TOTAL_SPIN_RPM, shotData.TotalSpinRpm.ToString("f2", CultureInfo.InvariantCulture));
 
             return msgBld.BuildMessage();
         }
@@ -338,32 +338,32 @@ namespace Syvirio.Lib.ForesightClientListener
 
         private char[] BuildHMTMessage(HeadMeasurementData hmtData)
         {
-            MessageBuilder msgBld = new MessageBuilder(new MessagePair("MSGID", MessageDefs.SMI_HMT_DATA_ID));
+            MessageBuilder msgBld = new MessageBuilder(new MessagePair(MessageDefs.SMI_MSG_ID_TAG, MessageDefs.SMI_HMT_DATA_ID));
 
-            msgBld.AddMessagePair("SHOT_ID", hmtData.ShotID.ToString());
-            msgBld.AddMessagePair("LM_INDEX", hmtData.LMIndex.ToString());
-            msgBld.AddMessagePair("HMT", "2");
-            msgBld.AddMessagePair("CLUBSPEED_MPH", hmtData.Speed.ToString(CultureInfo.InvariantCulture));
-            msgBld.AddMessagePair("HPATH_DEG", hmtData.HPath.ToString(CultureInfo.InvariantCulture));
-            msgBld.AddMessagePair("VPATH_DEG", hmtData.VPath.ToString(CultureInfo.InvariantCulture));
-            msgBld.AddMessagePair("FACE_T_DEG", hmtData.FaceAngle.ToString(CultureInfo.InvariantCulture));
+            msgBld.AddMessagePair(MessageDefs.SMF_SHOT_ID, hmtData.ShotID.ToString());
+            msgBld.AddMessagePair(MessageDefs.SMF_LM_INDEX, hmtData.LMIndex.ToString());
+            msgBld.AddMessagePair(MessageDefs.SMF_HMT, "2");
+            msgBld.AddMessagePair(MessageDefs.SMF_CLUBSPEED_MPH, hmtData.Speed.ToString(CultureInfo.InvariantCulture));
+            msgBld.AddMessagePair(MessageDefs.SMF_HPATH_DEG, hmtData.HPath.ToString(CultureInfo.InvariantCulture));
+            msgBld.AddMessagePair(MessageDefs.SMF_VPATH_DEG, hmtData.VPath.ToString(CultureInfo.InvariantCulture));
+            msgBld.AddMessagePair(MessageDefs.SMF_FACE_DEG, hmtData.FaceAngle.ToString(CultureInfo.InvariantCulture));
 
-            msgBld.AddMessagePair("LIE_DEG", hmtData.Lie.ToString(CultureInfo.InvariantCulture));
-            msgBld.AddMessagePair("LOFT_DEG", hmtData.Loft.ToString(CultureInfo.InvariantCulture));
-            msgBld.AddMessagePair("HIMPACT_MM", hmtData.HImpact.ToString(CultureInfo.InvariantCulture));
-            msgBld.AddMessagePair("VIMPACT_MM", hmtData.VImpact.ToString(CultureInfo.InvariantCulture));
-            msgBld.AddMessagePair("FAXIS_DEG", hmtData.FAxisDegrees.ToString(CultureInfo.InvariantCulture));
-            msgBld.AddMessagePair("ELOFT_DEG", hmtData.EffectiveLoftDegrees.ToString(CultureInfo.InvariantCulture));
-            msgBld.AddMessagePair("STOP_X", hmtData.StableTopXMm.ToString(CultureInfo.InvariantCulture));
-            msgBld.AddMessagePair("STOP_Y", hmtData.StableTopYMm.ToString(CultureInfo.InvariantCulture));
-            msgBld.AddMessagePair("SMID_X", hmtData.StableMidXMm.ToString(CultureInfo.InvariantCulture));
-            msgBld.AddMessagePair("SMID_Y", hmtData.StableMidYMm.ToString(CultureInfo.InvariantCulture));
-            msgBld.AddMessagePair("SBOT_X", hmtData.StableBotXMm.ToString(CultureInfo.InvariantCulture));
-            msgBld.AddMessagePair("SBOT_Y", hmtData.StableBotYMm.ToString(CultureInfo.InvariantCulture));
-            msgBld.AddMessagePair("SHEEL_X", hmtData.StableHeelXMm.ToString(CultureInfo.InvariantCulture));
-            msgBld.AddMessagePair("SHEEL_Y", hmtData.StableHeelYMm.ToString(CultureInfo.InvariantCulture));
-            msgBld.AddMessagePair("CLOSING_RATE_DEGSEC", hmtData.ClosingRateDegSec.ToString(CultureInfo.InvariantCulture));
-            msgBld.AddMessagePair("SPEED_IMPACT_MPH", hmtData.ClubSpeedAtImpactMPH.ToString(CultureInfo.InvariantCulture));
+            msgBld.AddMessagePair(MessageDefs.SMF_LIE_DEG, hmtData.Lie.ToString(CultureInfo.InvariantCulture));
+            msgBld.AddMessagePair(MessageDefs.SMF_LOFT_DEG, hmtData.Loft.ToString(CultureInfo.InvariantCulture));
+            msgBld.AddMessagePair(MessageDefs.SMF_HIMPACT_MM, hmtData.HImpact.ToString(CultureInfo.InvariantCulture));
+            msgBld.AddMessagePair(MessageDefs.SMF_VIMPACT_MM, hmtData.VImpact.ToString(CultureInfo.InvariantCulture));
+            msgBld.AddMessagePair(MessageDefs.SMF_F_AXIS_DEG, hmtData.FAxisDegrees.ToString(CultureInfo.InvariantCulture));
+            msgBld.AddMessagePair(MessageDefs.SMF_EFFECTIVE_LOFT_DEG, hmtData.EffectiveLoftDegrees.ToString(CultureInfo.InvariantCulture));
+            msgBld.AddMessagePair(MessageDefs.SMF_TOPTOE_X, hmtData.StableTopXMm.ToString(CultureInfo.InvariantCulture));
+            msgBld.AddMessagePair(MessageDefs.SMF_TOPTOE_Y, hmtData.StableTopYMm.ToString(CultureInfo.InvariantCulture));
+            msgBld.AddMessagePair(MessageDefs.SMF_MIDTOE_X, hmtData.StableMidXMm.ToString(CultureInfo.InvariantCulture));
+            msgBld.AddMessagePair(MessageDefs.SMF_MIDTOE_Y, hmtData.StableMidYMm.ToString(CultureInfo.InvariantCulture));
+            msgBld.AddMessagePair(MessageDefs.SMF_BOTTOE_X, hmtData.StableBotXMm.ToString(CultureInfo.InvariantCulture));
+            msgBld.AddMessagePair(MessageDefs.SMF_BOTTOE_Y, hmtData.StableBotYMm.ToString(CultureInfo.InvariantCulture));
+            msgBld.AddMessagePair(MessageDefs.SMF_HEEL_X, hmtData.StableHeelXMm.ToString(CultureInfo.InvariantCulture));
+            msgBld.AddMessagePair(MessageDefs.SMF_HEEL_Y, hmtData.StableHeelYMm.ToString(CultureInfo.InvariantCulture));
+            msgBld.AddMessagePair(MessageDefs.SMF_CLOSING_RATE_DEGSEC, hmtData.ClosingRateDegSec.ToString(CultureInfo.InvariantCulture));
+            msgBld.AddMessagePair(MessageDefs.SMF_SPEED_IMPACT_MPH, hmtData.ClubSpeedAtImpactMPH.ToString(CultureInfo.InvariantCulture));
 
 
             return msgBld.BuildMessage();
@@ -371,12 +371,12 @@ namespace Syvirio.Lib.ForesightClientListener
 
         private char[] BuildLMMessage(string LMSerialNum, string Version, bool bConnected)
         {
-            MessageBuilder msgBld = new MessageBuilder(new MessagePair("MSGID", MessageDefs.SMI_LM_EVENT_ID));
+            MessageBuilder msgBld = new MessageBuilder(new MessagePair(MessageDefs.SMI_MSG_ID_TAG, MessageDefs.SMI_LM_EVENT_ID));
 
-            msgBld.AddMessagePair("LM_CONNECTED", (bConnected ? "YES" : "NO"));
-            msgBld.AddMessagePair("LM_ID", "0");
-            msgBld.AddMessagePair("LM_VERSION", Version);
-            msgBld.AddMessagePair("LM_SERIALNUM", LMSerialNum);
+            msgBld.AddMessagePair(MessageDefs.SMF_LM_CONNECTED, (bConnected ? "YES" : "NO"));
+            msgBld.AddMessagePair(MessageDefs.SMF_LM_ID, "0");
+            msgBld.AddMessagePair(MessageDefs.SMF_LM_VERS, Version);
+            msgBld.AddMessagePair(MessageDefs.SMF_LM_SERIALNUM, LMSerialNum);
 
             return msgBld.BuildMessage();
         }

@@ -171,29 +171,29 @@ namespace Syvirio.Lib.ForesightClientListener
                 ShotData shot = new ShotData();
                 shot.EventID = SimulatorEventId.ShotReceived;
 
-                shot.ShotID = Convert.ToInt32(RxMsg.GetMessageValue("SHOT_ID"));
+                shot.ShotID = Convert.ToInt32(RxMsg.GetMessageValue(MessageDefs.SMF_SHOT_ID));
             
-                shot.LMIndex = Convert.ToInt32(RxMsg.GetMessageValue("LM_INDEX"));
+                shot.LMIndex = Convert.ToInt32(RxMsg.GetMessageValue(MessageDefs.SMF_LM_INDEX));
             
-                shot.XstartMeters = Parser.GetDoubleValue(RxMsg.GetMessageValue("X_STARTMETERS"));
+                shot.XstartMeters = Parser.GetDoubleValue(RxMsg.GetMessageValue(MessageDefs.SMF_XSTART_METERS));
             
-                shot.YstartMeters = Parser.GetDoubleValue(RxMsg.GetMessageValue("Y_STARTMETERS"));
+                shot.YstartMeters = Parser.GetDoubleValue(RxMsg.GetMessageValue(MessageDefs.SMF_YSTART_METERS));
             
-                shot.ZstartMeters = Parser.GetDoubleValue(RxMsg.GetMessageValue("Z_STARTMETERS"));
+                shot.ZstartMeters = Parser.GetDoubleValue(RxMsg.GetMessageValue(MessageDefs.SMF_ZSTART_METERS));
             
-                shot.AzimuthDegrees = Parser.GetDoubleValue(RxMsg.GetMessageValue("AZIMTHDEG"));
+                shot.AzimuthDegrees = Parser.GetDoubleValue(RxMsg.GetMessageValue(MessageDefs.SMF_AZIMUTH_DEG));
             
-                shot.ElevationDegrees = Parser.GetDoubleValue(RxMsg.GetMessageValue("ELIVATDEG"));
+                shot.ElevationDegrees = Parser.GetDoubleValue(RxMsg.GetMessageValue(MessageDefs.SMF_ELEVATION_DEG));
             
-                shot.SpeedMetersPerSecond = Parser.GetDoubleValue(RxMsg.GetMessageValue("SPEED"));
+                shot.SpeedMetersPerSecond = Parser.GetDoubleValue(RxMsg.GetMessageValue(MessageDefs.SMF_SPEED_METERS_SEC));
 
-                shot.MsSinceContact = Parser.GetDoubleValue(RxMsg.GetMessageValue("MSEC_SINCE_CONTACT"));
+                shot.MsSinceContact = Parser.GetDoubleValue(RxMsg.GetMessageValue(MessageDefs.SMF_MSEC_SINCE_CONTACT));
 
-                shot.BackSpinRpm = Parser.GetDoubleValue(RxMsg.GetMessageValue("BACKSPIN_SPIN"));
+                shot.BackSpinRpm = Parser.GetDoubleValue(RxMsg.GetMessageValue(MessageDefs.SMF_BACK_SPIN_RPM));
 
-                shot.SideSpinRpm = Parser.GetDoubleValue(RxMsg.GetMessageValue("SIDESPIN_SPIN"));
+                shot.SideSpinRpm = Parser.GetDoubleValue(RxMsg.GetMessageValue(MessageDefs.SMF_SIDE_SPIN_RPM));
 
-                shot.TotalSpinRpm = Parser.GetDoubleValue(RxMsg.GetMessageValue("TOTALSPIN_SPIN"));
+                shot.TotalSpinRpm = Parser.GetDoubleValue(RxMsg.GetMessageValue(MessageDefs.SMF_TOTAL_SPIN_RPM));
 
                 return shot;
         }
@@ -205,33 +205,33 @@ namespace Syvirio.Lib.ForesightClientListener
 
             impact.EventID = SimulatorEventId.ScreenImpact;
 
-            impact.ShotID = Convert.ToInt32(RxMsg.GetMessageValue("IMPACT_SHOTID"));
+            impact.ShotID = Convert.ToInt32(RxMsg.GetMessageValue(MessageDefs.SMF_IMPACT_SHOT_ID));
 
-            impact.LMIndex = Convert.ToInt32(RxMsg.GetMessageValue("IMPACT_LM_INDEX"));
+            impact.LMIndex = Convert.ToInt32(RxMsg.GetMessageValue(MessageDefs.SMF_IMPACT_LMINDEX));
 
-            impact.ImpactScreen = (RxMsg.GetMessageValue("IMPACT") == "1" ? true : false);
+            impact.ImpactScreen = (RxMsg.GetMessageValue(MessageDefs.SMF_IMPACT_SCREEN) == "1" ? true : false);
 
-            impact.XPosOnScreen = Parser.GetDoubleValue(RxMsg.GetMessageValue("XPOS_SCRN"));
+            impact.XPosOnScreen = Parser.GetDoubleValue(RxMsg.GetMessageValue(MessageDefs.SMF_XPOS_ON_SCREEN));
 
-            impact.YPosOnScreen = Parser.GetDoubleValue(RxMsg.GetMessageValue("YPOS_SCRN"));
+            impact.YPosOnScreen = Parser.GetDoubleValue(RxMsg.GetMessageValue(MessageDefs.SMF_YPOS_ON_SCREEN));
 
-            impact.ZPosOnScreen = Parser.GetDoubleValue(RxMsg.GetMessageValue("ZPOS_SCRN"));
+            impact.ZPosOnScreen = Parser.GetDoubleValue(RxMsg.GetMessageValue(MessageDefs.SMF_ZPOS_ON_SCREEN));
 
-            impact.TimeToImpactMs = Parser.GetDoubleValue(RxMsg.GetMessageValue("TTIMPACT_MS"));
+            impact.TimeToImpactMs = Parser.GetDoubleValue(RxMsg.GetMessageValue(MessageDefs.SMF_TIME_TO_IMPACTMS));
 
-            impact.TimeFromContactToScreenMs = Parser.GetDoubleValue(RxMsg.GetMessageValue("TFCONTACTTSCREEN_MS"));
+            impact.TimeFromContactToScreenMs = Parser.GetDoubleValue(RxMsg.GetMessageValue(MessageDefs.SMF_TIME_FROM_CONTACT_TO_SCREENMS));
 
-            impact.AzimuthDegreesAtScreen = Parser.GetDoubleValue(RxMsg.GetMessageValue("AZ_SCRN"));
+            impact.AzimuthDegreesAtScreen = Parser.GetDoubleValue(RxMsg.GetMessageValue(MessageDefs.SMF_AZIMUTH_AT_SCREEN));
 
-            impact.ElevationDegreesAtScreen = Parser.GetDoubleValue(RxMsg.GetMessageValue("ELEV_SCRN"));
+            impact.ElevationDegreesAtScreen = Parser.GetDoubleValue(RxMsg.GetMessageValue(MessageDefs.SMF_ELEV_AT_SCREEN));
 
-            impact.SpeedMetersPerSecondAtScreen = Parser.GetDoubleValue(RxMsg.GetMessageValue("SPEED_SCRN"));
+            impact.SpeedMetersPerSecondAtScreen = Parser.GetDoubleValue(RxMsg.GetMessageValue(MessageDefs.SMF_SPEED_AT_SCREEN));
 
-            impact.BackSpinRpm = Parser.GetDoubleValue(RxMsg.GetMessageValue("IMPACT_BACKSPIN"));
+            impact.BackSpinRpm = Parser.GetDoubleValue(RxMsg.GetMessageValue(MessageDefs.SMF_IMPACT_BACKSPIN_RPM));
 
-            impact.SideSpinRpm = Parser.GetDoubleValue(RxMsg.GetMessageValue("IMPACT_SIDESPIN"));
+            impact.SideSpinRpm = Parser.GetDoubleValue(RxMsg.GetMessageValue(MessageDefs.SMF_IMPACT_SIDESPIN_RPM));
 
-            impact.TotalSpinRpm = Parser.GetDoubleValue(RxMsg.GetMessageValue("IMPACT_TOTALSPIN"));
+            impact.TotalSpinRpm = Parser.GetDoubleValue(RxMsg.GetMessageValue(MessageDefs.SMF_IMPACT_TOTALSPIN_RPM));
 
             return impact;
         }
@@ -243,15 +243,15 @@ namespace Syvirio.Lib.ForesightClientListener
 
             spin.EventID = SimulatorEventId.SpinReceived;
 
-            spin.ShotID = Convert.ToInt32(RxMsg.GetMessageValue("SHOT_ID"));
+            spin.ShotID = Convert.ToInt32(RxMsg.GetMessageValue(MessageDefs.SMF_SHOT_ID));
 
-            spin.LMIndex = Convert.ToInt32(RxMsg.GetMessageValue("LM_INDEX"));
+            spin.LMIndex = Convert.ToInt32(RxMsg.GetMessageValue(MessageDefs.SMF_LM_INDEX));
 
-            spin.BackSpinRpm = Parser.GetDoubleValue(RxMsg.GetMessageValue("BACKSPIN_SPIN"));
+            spin.BackSpinRpm = Parser.GetDoubleValue(RxMsg.GetMessageValue(MessageDefs.SMF_BACK_SPIN_RPM));
 
-            spin.SideSpinRpm = Parser.GetDoubleValue(RxMsg.GetMessageValue("SIDESPIN_SPIN"));
+            spin.SideSpinRpm = Parser.GetDoubleValue(RxMsg.GetMessageValue(MessageDefs.SMF_SIDE_SPIN_RPM));
 
-            spin.TotalSpinRpm = Parser.GetDoubleValue(RxMsg.GetMessageValue("TOTALSPIN_SPIN"));
+            spin.TotalSpinRpm = Parser.GetDoubleValue(RxMsg.GetMessageValue(MessageDefs.SMF_TOTAL_SPIN_RPM));
 
             return spin;
         }
@@ -263,33 +263,33 @@ namespace Syvirio.Lib.ForesightClientListener
 
             hmt.EventID = SimulatorEventId.HmtDataReceived;
 
-            hmt.ShotID = Convert.ToInt32(RxMsg.GetMessageValue("SHOT_ID"));
-            hmt.LMIndex = Convert.ToInt32(RxMsg.GetMessageValue("LM_INDEX"));
+            hmt.ShotID = Convert.ToInt32(RxMsg.GetMessageValue(MessageDefs.SMF_SHOT_ID));
+            hmt.LMIndex = Convert.ToInt32(RxMsg.GetMessageValue(MessageDefs.SMF_LM_INDEX));
 
-            hmt.Speed = Parser.GetDoubleValue(RxMsg.GetMessageValue("CLUBSPEED_MPH"));
-            hmt.FaceAngle = Parser.GetDoubleValue(RxMsg.GetMessageValue("FACE_T_DEG"));
-            hmt.HPath = Parser.GetDoubleValue(RxMsg.GetMessageValue("HPATH_DEG"));
-            hmt.VPath = Parser.GetDoubleValue(RxMsg.GetMessageValue("VPATH_DEG"));
+            hmt.Speed = Parser.GetDoubleValue(RxMsg.GetMessageValue(MessageDefs.SMF_CLUBSPEED_MPH));
+            hmt.FaceAngle = Parser.GetDoubleValue(RxMsg.GetMessageValue(MessageDefs.SMF_FACE_DEG));
+            hmt.HPath = Parser.GetDoubleValue(RxMsg.GetMessageValue(MessageDefs.SMF_HPATH_DEG));
+            hmt.VPath = Parser.GetDoubleValue(RxMsg.GetMessageValue(MessageDefs.SMF_VPATH_DEG));
 
             // now look if we have anything past that... several optional fields
-            if (RxMsg.GetMessageValue("LIE_DEG") != null)
+            if (RxMsg.GetMessageValue(MessageDefs.SMF_LIE_DEG) != null)
             {
-            hmt.Lie = Parser.GetDoubleValue(RxMsg.GetMessageValue("LIE_DEG"));
-            hmt.Loft = Parser.GetDoubleValue(RxMsg.GetMessageValue("LOFT_DEG"));
-            hmt.HImpact = Parser.GetDoubleValue(RxMsg.GetMessageValue("HIMPACT_MM"));
-            hmt.VImpact = Parser.GetDoubleValue(RxMsg.GetMessageValue("VIMPACT_MM"));
-            hmt.FAxisDegrees = Parser.GetDoubleValue(RxMsg.GetMessageValue("FAXIS_DEG"));
-            hmt.EffectiveLoftDegrees = Parser.GetDoubleValue(RxMsg.GetMessageValue("ELOFT_DEG"));
-            hmt.StableTopXMm = Parser.GetDoubleValue(RxMsg.GetMessageValue("STOP_X"));
-            hmt.StableTopYMm = Parser.GetDoubleValue(RxMsg.GetMessageValue("STOP_Y"));
-            hmt.StableMidXMm = Parser.GetDoubleValue(RxMsg.GetMessageValue("SMID_X"));
-            hmt.StableMidYMm = Parser.GetDoubleValue(RxMsg.GetMessageValue("SMID_Y"));
-            hmt.StableBotXMm = Parser.GetDoubleValue(RxMsg.GetMessageValue("SBOT_X"));
-            hmt.StableBotYMm = Parser.GetDoubleValue(RxMsg.GetMessageValue("SBOT_Y"));
-            hmt.StableHeelXMm = Parser.GetDoubleValue(RxMsg.GetMessageValue("SHEEL_X"));
-            hmt.StableHeelYMm = Parser.GetDoubleValue(RxMsg.GetMessageValue("SHEEL_Y"));
-            hmt.ClosingRateDegSec = Parser.GetDoubleValue(RxMsg.GetMessageValue("CLOSING_RATE_DEGSEC"));
-            hmt.ClubSpeedAtImpactMPH = Parser.GetDoubleValue(RxMsg.GetMessageValue("SPEED_IMPACT_MPH"));
+            hmt.Lie = Parser.GetDoubleValue(RxMsg.GetMessageValue(MessageDefs.SMF_LIE_DEG));
+            hmt.Loft = Parser.GetDoubleValue(RxMsg.GetMessageValue(MessageDefs.SMF_LOFT_DEG));
+            hmt.HImpact = Parser.GetDoubleValue(RxMsg.GetMessageValue(MessageDefs.SMF_HIMPACT_MM));
+            hmt.VImpact = Parser.GetDoubleValue(RxMsg.GetMessageValue(MessageDefs.SMF_VIMPACT_MM));
+            hmt.FAxisDegrees = Parser.GetDoubleValue(RxMsg.GetMessageValue(MessageDefs.SMF_F_AXIS_DEG));
+            hmt.EffectiveLoftDegrees = Parser.GetDoubleValue(RxMsg.GetMessageValue(MessageDefs.SMF_EFFECTIVE_LOFT_DEG));
+            hmt.StableTopXMm = Parser.GetDoubleValue(RxMsg.GetMessageValue(MessageDefs.SMF_TOPTOE_X));
+            hmt.StableTopYMm = Parser.GetDoubleValue(RxMsg.GetMessageValue(MessageDefs.SMF_TOPTOE_Y));
+            hmt.StableMidXMm = Parser.GetDoubleValue(RxMsg.GetMessageValue(MessageDefs.SMF_MIDTOE_X));
+            hmt.StableMidYMm = Parser.GetDoubleValue(RxMsg.GetMessageValue(MessageDefs.SMF_MIDTOE_Y));
+            hmt.StableBotXMm = Parser.GetDoubleValue(RxMsg.GetMessageValue(MessageDefs.SMF_BOTTOE_X));
+            hmt.StableBotYMm = Parser.GetDoubleValue(RxMsg.GetMessageValue(MessageDefs.SMF_BOTTOE_Y));
+            hmt.StableHeelXMm = Parser.GetDoubleValue(RxMsg.GetMessageValue(MessageDefs.SMF_HEEL_X));
+            hmt.StableHeelYMm = Parser.GetDoubleValue(RxMsg.GetMessageValue(MessageDefs.SMF_HEEL_Y));
+            hmt.ClosingRateDegSec = Parser.GetDoubleValue(RxMsg.GetMessageValue(MessageDefs.SMF_CLOSING_RATE_DEGSEC));
+            hmt.ClubSpeedAtImpactMPH = Parser.GetDoubleValue(RxMsg.GetMessageValue(MessageDefs.SMF_SPEED_IMPACT_MPH));
             }
             else
                 {
