@@ -66,8 +66,7 @@ namespace Syvirio.Lib.ForesightClientListener
             {
                 if (m_ConnectionTickRunning)
                 {
-                    bool reader = (m_PipeReaderThrd == null ? false : true);
-                    return reader;
+                    return m_PipeReaderThrd != null;
                 }
                 else
                 {

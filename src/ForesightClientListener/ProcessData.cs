@@ -209,7 +209,7 @@ namespace Syvirio.Lib.ForesightClientListener
 
             impact.LMIndex = Convert.ToInt32(RxMsg.GetMessageValue(MessageDefs.SMF_IMPACT_LMINDEX));
 
-            impact.ImpactScreen = (RxMsg.GetMessageValue(MessageDefs.SMF_IMPACT_SCREEN) == "1" ? true : false);
+            impact.ImpactScreen = RxMsg.GetMessageValue(MessageDefs.SMF_IMPACT_SCREEN) == "1";
 
             impact.XPosOnScreen = Parser.GetDoubleValue(RxMsg.GetMessageValue(MessageDefs.SMF_XPOS_ON_SCREEN));
 
